@@ -74,7 +74,7 @@ public class QuestBehavior : MonoBehaviour
             }
         }
 
-        InputItemID = itemIDs[Global.Rng.Next(0, itemIDs.Count - 1)];
+        InputItemID = itemIDs[Global.Rng.Next(0, itemIDs.Count)];
 
         double r = Global.Rng.NextDouble();
         if (firstTime)

@@ -136,7 +136,6 @@ public class TileMatrix
 
     public Index GetRandomFreeTileIndex()
     {
-        var index = GetPlayerPositionIndex();
         int distance = 1;
 
         while (true)
@@ -145,6 +144,7 @@ public class TileMatrix
 
             foreach (var neighbor in Neighbors)
             {
+                var index = GetPlayerPositionIndex();
                 index.X += distance * neighbor.X;
                 index.Y += distance * neighbor.Y;
 

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Hit : MonoBehaviour
+{
+    public AudioSource AudioSource;
+}
