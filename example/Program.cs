@@ -51,17 +51,17 @@ void Show(string step)
         WriteLine($"Dropped {body.gameObject.name} at {body.transform.position} moving {body.velocity}");
     }
 
-    var board = scene.Board.transform;
-    WriteLine($"Quest: {board.Find("Quest Timer Text").GetComponent<TextMeshProUGUI>().text} left, "
-        + $"{board.Find("Quest Input Text").GetComponent<TextMeshProUGUI>().text} x {board.Find("Quest Input Resource").GetComponent<Image>().sprite?.name} "
-        + $"for {board.Find("Quest Output Text").GetComponent<TextMeshProUGUI>().text}; Money: {scene.Level.Money}");
+    var board = scene.Board;
+    WriteLine($"Quest: {Scene.Text(board, "Quest Timer Text")} left, "
+        + $"{Scene.Text(board, "Quest Input Text")} x {board.transform.Find("Quest Input Resource").GetComponent<Image>().sprite?.name} "
+        + $"for {Scene.Text(board, "Quest Output Text")}; Money: {scene.Level.Money}");
     foreach (var tile in scene.Level.Matrix.Tiles.Values)
     {
         WriteLine($"Tile {tile.Index.Identifier}: y {tile.Element.position.y:F2}, target {tile.TargetY}, {tile.Nodes.Count} nodes, "
             + $"monolith at {tile.Element.Find("Monolith(Clone)").position}");
     }
 
-    WriteLine($"Clock: {scene.Clock.transform.Find("Timer Text").GetComponent<TextMeshProUGUI>().text}; "
+    WriteLine($"Clock: {Scene.Text(scene.Clock, "Timer Text")}; "
         + $"fog: {RenderSettings.fogColor} at density {RenderSettings.fogDensity}");
 }
 
@@ -146,6 +146,12 @@ public class Scene
         {
             PlayerLoop.Run(0.25f);
         }
+    }
+
+    // The text that a child of the owner shows.
+    public static string Text(Component owner, string child)
+    {
+        return owner.transform.Find(child).GetComponent<TextMeshProUGUI>().text;
     }
 
     private static Production Building(string name, int buildingID, float interval, Vector3 position, GameObject level, GameObject inventory)

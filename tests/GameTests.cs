@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -9,8 +8,6 @@ using Xunit;
 public class GameTests
 {
     private readonly Scene scene = Scene.Build();
-
-    private static string Text(Component owner, string child) => owner.transform.Find(child).GetComponent<TextMeshProUGUI>().text;
 
     private Tile StartTile => scene.Level.Matrix.Get(0, 0);
 
@@ -53,9 +50,9 @@ public class GameTests
         Assert.True(scene.Inventory.ItemUnlocks[board.InputItemID]);
         Assert.Equal((int) Math.Floor(Global.ItemValue[board.InputItemID] * 10 * 1f), board.Reward);
         Assert.Equal(1.1f, board.Difficulty, 5);
-        Assert.Equal("00:19", Text(board, "Quest Timer Text"));
-        Assert.Equal("10", Text(board, "Quest Input Text"));
-        Assert.Equal(board.Reward.ToString(), Text(board, "Quest Output Text"));
+        Assert.Equal("00:19", Scene.Text(board, "Quest Timer Text"));
+        Assert.Equal("10", Scene.Text(board, "Quest Input Text"));
+        Assert.Equal(board.Reward.ToString(), Scene.Text(board, "Quest Output Text"));
         Assert.Same(scene.Level.ItemTextures[board.InputItemID], board.transform.Find("Quest Input Resource").GetComponent<Image>().sprite);
 
         int item = board.InputItemID, reward = board.Reward;
@@ -221,8 +218,8 @@ public class GameTests
     public void ClockShowsMinutesThenHoursFromTheFirstHourOn()
     {
         scene.Run(3599.75f);
-        Assert.Equal("59:59", Text(scene.Clock, "Timer Text"));
+        Assert.Equal("59:59", Scene.Text(scene.Clock, "Timer Text"));
         scene.Run(0.25f);
-        Assert.Equal("01:00:00", Text(scene.Clock, "Timer Text"));
+        Assert.Equal("01:00:00", Scene.Text(scene.Clock, "Timer Text"));
     }
 }
