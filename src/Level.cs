@@ -48,5 +48,11 @@ public class Level : MonoBehaviour
     {
         var item = Instantiate(ItemTemplates[itemID], position, Quaternion.identity, null);
         item.GetComponent<Rigidbody>().velocity = velocity;
+
+        // A negative lifetime, as the buildings' drops have, keeps the item.
+        if (lifetime >= 0f)
+        {
+            Destroy(item, lifetime);
+        }
     }
 }

@@ -30,6 +30,12 @@ namespace UnityEngine
             return copy;
         }
 
+        // As in Unity, the object leaves the scene, with its children, at the end of the frame in which t seconds have passed.
+        public static void Destroy(GameObject obj, float t)
+        {
+            PlayerLoop.Destroying[obj] = t;
+        }
+
         public static T[] FindObjectsOfType<T>()
         {
             return GameObject.Scene.SelectMany(g => g.Components).OfType<T>().ToArray();
@@ -62,6 +68,15 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component, new()
         {
             return (T)Attach(new T());
+        }
+
+        internal void Remove()
+        {
+            Scene.Remove(this);
+            foreach (Transform child in transform.Cast<Transform>().ToList())
+            {
+                child.gameObject.Remove();
+            }
         }
 
         internal Component Attach(Component component)
@@ -262,6 +277,7 @@ namespace UnityEngine
     public static class PlayerLoop
     {
         private static readonly HashSet<MonoBehaviour> started = new HashSet<MonoBehaviour>();
+        internal static readonly Dictionary<GameObject, float> Destroying = new Dictionary<GameObject, float>();
 
         // One frame: Start once on each behaviour that has not started, then Update on all; the scripts' methods are private, so they are found by name.
         public static void Run(float deltaTime)
@@ -277,12 +293,23 @@ namespace UnityEngine
             {
                 Call(behaviour, "Update");
             }
+
+            foreach (var obj in Destroying.Keys.ToList())
+            {
+                Destroying[obj] -= deltaTime;
+                if (Destroying[obj] <= 0f)
+                {
+                    Destroying.Remove(obj);
+                    obj.Remove();
+                }
+            }
         }
 
         public static void Clear()
         {
             GameObject.Scene.Clear();
             started.Clear();
+            Destroying.Clear();
         }
 
         private static void Call(MonoBehaviour behaviour, string method)

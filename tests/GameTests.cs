@@ -26,6 +26,13 @@ public class GameTests
         Assert.Equal(12.5f, velocity.x * velocity.x + velocity.z * velocity.z, 3);
         Assert.Same(scene.Kiln.GetComponent<Hit>().AudioSource.clip, GameObject.Find("One shot audio").GetComponent<AudioSource>().clip);
         Assert.Empty(scene.Kiln.ItemStack);
+
+        scene.Level.SpawnItem(0, new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f), 1f);
+        scene.Run(0.5f);
+        Assert.NotNull(GameObject.Find("Item 0(Clone)"));
+        scene.Run(1f);
+        Assert.Null(GameObject.Find("Item 0(Clone)"));
+        Assert.NotNull(GameObject.Find("Item 1(Clone)"));
     }
 
     [Fact]
