@@ -89,7 +89,7 @@ public class ResourceSpawner : MonoBehaviour
     {
         foreach (Transform existingTile in Level.transform)
         {
-            var index = Global.PositionToIndex(existingTile.transform.position);
+            var index = Global.PositionToIndex(existingTile.position);
             var tile = Level.GetComponent<Level>().Matrix.Get(index.Identifier);
             SpawnOnTile(tile, 1);
         }

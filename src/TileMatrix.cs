@@ -106,7 +106,7 @@ public class TileMatrix
         Tiles.Add(tile.Index.Identifier, tile);
 
         Object.Instantiate(
-            Level.GetComponent<Level>().MonolithTemplate,
+            Level.MonolithTemplate,
             Global.GetRandomPositionOnTile(tile, 8.5f),
             Quaternion.Euler(0f, Random.Range(0, 360), 0f),
             tile.Element
