@@ -71,8 +71,7 @@ public class Production : MonoBehaviour
 
     public void Drop(int itemID, int count)
     {
-        Vector3 direction = new Vector3(1f, 1f, 0f);
-        direction = direction.normalized;
+        Vector3 direction = new Vector3(1f, 1f, 0f).normalized;
         direction = Quaternion.Euler(0f, Random.Range(0, 360), 0f) * direction;
 
         for (int i = 0; i < count; i++)

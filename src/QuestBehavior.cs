@@ -45,7 +45,7 @@ public class QuestBehavior : MonoBehaviour
             Shuffle();
         }
 
-        var timeSpan = System.TimeSpan.FromSeconds(TimeLeft);
+        var timeSpan = TimeSpan.FromSeconds(TimeLeft);
         transform.Find("Quest Timer Text").GetComponent<TextMeshProUGUI>().text =
             string.Format("{0:D2}:{1:D2}", timeSpan.Minutes, timeSpan.Seconds);
 
@@ -117,10 +117,7 @@ public class QuestBehavior : MonoBehaviour
         if (TryDeliver())
         {
             AudioSuccess.Play();
-            Shuffle(
-                true,
-                false
-            );
+            Shuffle(true, false);
         }
         else
         {
