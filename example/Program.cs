@@ -1,4 +1,4 @@
-// The start: does Unity's part. Builds the scene that Unity would load, runs its frames and plays the player's part once for each job.
+// The start: does Unity's part. Builds the scene that Unity would load, runs its frames and plays the player's part once for each feature.
 using static System.Console;
 using System.Collections.Generic;
 using System.Linq;
